@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public static readonly Color[] Palette = { new Color(1, 0.5f, 0), new Color(0.2f, 0.6f, 1), new Color(0.3f, 0.8f, 0.3f), new Color(0.8f, 0.3f, 0.9f) };
+    public static readonly Color[] Palette = { new Color(1, 0.5f, 0), new Color(0, 0.5f, 1), new Color(0, 1, 0), new Color(1, 0, 1) };
     public static GameManager Manager;
     public static PlayerController Player;
     public static Material BlockMaterial;

@@ -151,14 +151,12 @@ public class GameTests
     public void CancelEndsAGameInPlayAndQuitsFromTheOtherScreens()
     {
         int quits = 0;
-        Action quit = () => quits++;
-        Application.quitting += quit;
+        Application.quitting += () => quits++;
         Program.Run("cancel");
         Program.Run("tap");
         Assert.Contains("game over: score 1", Program.Run("cancel"));
         Assert.Equal(1, quits);
         Program.Run("cancel");
-        Application.quitting -= quit;
         Assert.Equal(2, quits);
     }
 

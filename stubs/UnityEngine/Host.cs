@@ -125,15 +125,9 @@ public static class Input
     public static bool GetButtonDown(string buttonName) => buttonName == "Cancel" && cancel;
 }
 
-public static class Screen
-{
-    public static int height => 1920;
-}
+public static class Screen { public static int height => 1920; }
 
-public class Collider : Component
-{
-    public bool isTrigger;
-}
+public class Collider : Component { public bool isTrigger; }
 
 // A box aligned to the axes around the object's position.
 public class BoxCollider : Collider

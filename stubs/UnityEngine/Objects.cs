@@ -134,10 +134,7 @@ public class Transform : Component
     public void Translate(Vector3 translation) => position += translation;
 }
 
-public class Behaviour : Component
-{
-    public bool enabled = true;
-}
+public class Behaviour : Component { public bool enabled = true; }
 
 public class MonoBehaviour : Behaviour
 {

@@ -3,25 +3,16 @@ using System.Linq;
 
 namespace UnityEngine.UI
 {
-    public class Text : Behaviour
-    {
-        public string text = "";
-    }
+    public class Text : Behaviour { public string text = ""; }
 
     public class Image : Behaviour { }
 
-    public class Toggle : Behaviour
-    {
-        public bool isOn;
-    }
+    public class Toggle : Behaviour { public bool isOn; }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-    }
+    public struct Scene { public string name; }
 
     public static class SceneManager
     {

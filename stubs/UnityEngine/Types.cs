@@ -31,10 +31,7 @@ public struct Color
     }
 }
 
-public class Material : Object
-{
-    public Color color;
-}
+public class Material : Object { public Color color; }
 
 public class AudioSource : Behaviour
 {
@@ -54,10 +51,7 @@ public class Camera : Behaviour
     public static Camera main => GameObject.all.Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 }
 
-public class Renderer : Component
-{
-    public bool enabled = true;
-}
+public class Renderer : Component { public bool enabled = true; }
 
 public class MeshRenderer : Renderer { }
 public class TrailRenderer : Renderer { }
