@@ -21,8 +21,8 @@ public class Object
         var copy = original.Copy(null, map);
         foreach (var (from, to) in map.Where(p => p.Key is Component && !(p.Key is Transform)))
             for (var t = from.GetType(); t != typeof(Component); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (t != typeof(MonoBehaviour))
+                if (t != typeof(MonoBehaviour))
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         var value = f.GetValue(from);
                         f.SetValue(to, value != null && map.TryGetValue(value, out var mapped) ? mapped : value);
