@@ -45,6 +45,8 @@ public class Block : MonoBehaviour
         yield return new WaitForSeconds(1);
         rb.isKinematic = true;
         gameObject.SetActive(false);
+        gem.SetActive(false);
+        speedUp.SetActive(false);
 
         // Each fallen block spawns exactly one replacement, keeping the path length steady.
         GameManager.Instance.Spawn();

@@ -142,6 +142,8 @@ public class GameManager : MonoBehaviour
         IsGameOver = true;
         // Also stops any colour lerp midway, leaving the material at its current blend.
         StopAllCoroutines();
+        player.highScore = System.Math.Max(player.highScore, player.score);
+        PlayerPrefs.SetInt("Highscore", player.highScore);
         gameOverScoreText.text = player.score.ToString();
         gameOverHiscoreText.text = player.highScore.ToString();
         gameOverAnim.SetTrigger("GameOver");

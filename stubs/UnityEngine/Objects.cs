@@ -99,7 +99,6 @@ public class Component : Object
 {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
-    public string tag => gameObject.tag;
     public bool CompareTag(string tag) => gameObject.tag == tag;
     public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
 }
