@@ -181,15 +181,15 @@ public class GameManager : MonoBehaviour
         Vector3 posNewBlock = previousBlock.transform.GetChild(0).transform.GetChild(location).transform.position;
 
         // Separate pools because left and top blocks come from different prefabs.
-        ObjectPool opl = location == 0 ? leftBlocks : topBlocks;
+        ObjectPool pool = location == 0 ? leftBlocks : topBlocks;
 
-        GameObject newBlock = opl.GetAvailable();
+        GameObject newBlock = pool.GetAvailable();
         if (newBlock == null)
         {
             // If no block is inactive, then create
             // a new object and add it to the pool.
             newBlock = Instantiate(blockPrefabs[location]);
-            opl.Add(newBlock);
+            pool.Add(newBlock);
         }
         newBlock.transform.position = posNewBlock;
 
