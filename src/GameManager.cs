@@ -232,8 +232,7 @@ public class GameManager : MonoBehaviour
 
         while (true)
         {
-            Color temp = colors[Random.Range(0, colors.Length)];
-            StartCoroutine(DoLerp(blockMaterial.color, temp, 3f));
+            StartCoroutine(DoLerp(blockMaterial.color, colors[Random.Range(0, colors.Length)], 3f));
             // Waits for the 3 second lerp plus the pause, e.g. 5 + 3 = 8 seconds between colour
             // changes.
             yield return new WaitForSeconds(colorChangePause + 3f);
